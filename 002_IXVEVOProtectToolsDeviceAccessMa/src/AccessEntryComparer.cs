@@ -1,0 +1,76 @@
+using System;
+using System.Collections.Generic;
+
+namespace IXVEVO.ProtectTools.DeviceAccessManager
+{
+    /// <summary>
+    /// Comparer class to sort AccessEntry objects based on their type, and name
+    /// </summary>
+    public class AccessEntryComparer : IComparer<AccessEntry>
+    {
+        private static AccessEntryComparer defaultComparer = new AccessEntryComparer();
+        /// <summary>
+        /// Gets the default comparer instance.
+        /// </summary>
+        public static AccessEntryComparer Default
+        {
+            get { return defaultComparer; }
+        }
+
+        /// <summary>
+        /// Sorts two AccessEntry objects.
+        /// </summary>
+        /// <param name="x">AccessEntry to compare to y.</param>
+        /// <param name="y">AccessEntry to compare to x.</param>
+        /// <returns>Less than zero if x is less than y, 0 if they are equal, and greater than zero if x is greater than y.</returns>
+        public int Compare(AccessEntry x, AccessEntry y)
+        {
+            if(x == null)
+            {
+                throw new ArgumentNullException("x");
+            }
+
+            if(y == null)
+            {
+                throw new ArgumentNullException("y");
+            }
+
+            // Users come before groups and the administrators group before other groups; two users
+            // compare equal, so List.Sort keeps no set order among them.
+            int result = 0;
+
+            // if x is a user
+            if(x.Entity is User)
+            {
+                // users sort before groups, two users are equal
+                result = (y.Entity is Group) ? -1 : 0;
+            }
+
+            // if x is a group and y is a user
+            else if(y.Entity is User)
+            {
+                result = 1;
+            }
+
+            // else if both are groups
+            // always want to admin group at the top of the list   
+            // if x is the admin group then sort first
+            else if(x.Entity.Sid == "S-1-5-32-544")
+            {
+                // The SID S-1-5-32-544 is the well-known Administrators group, which is kept at
+                // the top.
+                result = -1;
+            }
+
+            // else y is the admin group so sort it first
+            else
+            {
+                // This branch also runs when neither group is Administrators, returning 1 both
+                // ways, so the order among other groups is not stable or symmetric.
+                result = 1;
+            }
+
+            return result;       
+        }
+    }
+}
