@@ -18,5 +18,7 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
         AllowJita,
         [EnumMember]
         Deny,
+        [EnumMember]
+        None,
     }
 }

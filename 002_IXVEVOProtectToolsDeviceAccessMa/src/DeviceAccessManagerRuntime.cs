@@ -61,7 +61,7 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
                     // are the driver and service enabled
                     if (damService.AutoStartDAMDrv && damService.AutoStartFlcdlock)
                     {
-                        status = (engineStatus == enENGINESTATUS.eENGINESTATUS_ALL_RUNNING) ? ProductStatus.Ok : ProductStatus.Warning;
+                        status = (engineStatus == enENGINESTATUS.eENGINESTATUS_ALL_RUNNING) ? ProductStatus.Running : ProductStatus.Stopped;
                     }
                     // else if the service is disable
                     else

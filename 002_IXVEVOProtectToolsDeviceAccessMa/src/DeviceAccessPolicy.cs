@@ -708,7 +708,8 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
             foreach (DeviceClass deviceClass in this.NonJitaDeviceClasses)
             {
                 // Only non-JITA classes in the simple set are checked, and only their
-                // WarningMessage is cleared here.
+                // WarningMessage is cleared here. A class with a user entry is added once and
+                // the loop goes on with the next class.
                 if (DeviceClassGuids.NonJitaSimpleDeviceClassGuids.Contains(deviceClass.UniqueId))
                 {
                     deviceClass.WarningMessage = string.Empty;
@@ -716,7 +717,7 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
                     if (deviceClass.AccessControlList.Exists(ace => ace.Entity is User))
                     {
                         warningClasses.Add(deviceClass.UniqueId);
-                        break;
+                        continue;
                     }
 
                     // The break inside the device loop keeps one GUID per class, even when several

@@ -3,7 +3,6 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
     using System;
     using System.Globalization;
     using IXVEVO.ProtectTools.DeviceAccessManager.Properties;
-    using IXVEVO.ProtectTools.PolicyCore;
 
     /// <summary>
     /// Class that represents the PTDM settings page in a view independent manner

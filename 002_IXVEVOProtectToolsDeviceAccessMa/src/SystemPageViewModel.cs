@@ -357,7 +357,7 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
 
                     // Audit 
                     string auditDetail = string.Format(CultureInfo.CurrentCulture, Properties.Resources.AuditUserPolicyReset, currentUser.DisplayName);
-                    IXVEVO.ProtectTools.DeviceAccessManager.Audit.AuditPolicyChange(auditDetail);
+                    this.Audit.AuditPolicyChange(auditDetail);
 
                     // Notify JITA page that student's policy has changed
                     if (!isCurrentPolicyDefaultJitaPolicy && this.JitaPolicyChanged != null)
@@ -631,7 +631,7 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
             }
 
             // Audit 
-            IXVEVO.ProtectTools.DeviceAccessManager.Audit.AuditPolicyChange(audit);
+            this.Audit.AuditPolicyChange(audit);
         }
 
         private void ChangeJitaDeviceClassAccess(JitaDeviceClass jitaDeviceClass)
@@ -691,7 +691,7 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
             }
 
             // Audit 
-            IXVEVO.ProtectTools.DeviceAccessManager.Audit.AuditPolicyChange(audit);
+            this.Audit.AuditPolicyChange(audit);
             
             // Notify listeners that JITA policy changed
             if (this.JitaPolicyChanged != null)
@@ -769,7 +769,7 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
             }
 
             // Audit 
-            IXVEVO.ProtectTools.DeviceAccessManager.Audit.AuditPolicyChange(audit);
+            this.Audit.AuditPolicyChange(audit);
         }
 
         /// <summary>
