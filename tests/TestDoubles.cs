@@ -36,6 +36,8 @@ namespace Security.Tests
 
         public int Saves { get; private set; }
 
+        public int Loads { get; private set; }
+
         public int StoredPolicyRevision
         {
             get { return this.Policy.Revision; }
@@ -43,6 +45,7 @@ namespace Security.Tests
 
         public DeviceAccessPolicy Load()
         {
+            this.Loads++;
             return this.Policy;
         }
 
