@@ -67,7 +67,7 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
                 {
                     // Each removable class gets one entry granting temporary access with a
                     // duration of 5, so the designer shows a timed grant.
-                    dc.AccessControlList.Add(new JitaAccessEntry() { AccessLevel = DeviceAccessLevel.JitaGrantAccess, JitaDuration = 5 });
+                    dc.AccessControlList.Add(new JitaAccessEntry() { AccessLevel = DeviceAccessLevel.AllowJita, JitaDuration = 5 });
                     // Called after the entry is added, since the icon depends on that state.
                     dc.SetIcon();
                 });

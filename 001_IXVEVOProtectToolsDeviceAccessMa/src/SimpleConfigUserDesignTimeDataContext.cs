@@ -25,7 +25,7 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
       // Each JITA class gets one entry allowing time-limited access of 5 units.
       CurrentPolicy.JitaDeviceClasses.ForEach(dc =>
       {
-        dc.AccessControlList.Add(new JitaAccessEntry { AccessLevel = DeviceAccessLevel.Jita, JitaDuration = 5 });
+        dc.AccessControlList.Add(new JitaAccessEntry { AccessLevel = DeviceAccessLevel.AllowJita, JitaDuration = 5 });
         dc.SetIcon();
       });
 

@@ -134,6 +134,18 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
         }
 
         /// <summary>
+        /// Runs the reset to the default machine policy when the user page asks for it.
+        /// </summary>
+        /// <param name="parameters">The parameters the host hands over with the selection.</param>
+        public override void Select(string parameters)
+        {
+            if (parameters == "ResetToDefaultMachinePolicy")
+            {
+                ((SystemPageViewModel)this.Page.DataContext).Default.Execute(null);
+            }
+        }
+
+        /// <summary>
         /// Adds a warning notification when the JITA policy changes.
         /// </summary>
         /// <param name="sender">The object that invoked the event.</param>

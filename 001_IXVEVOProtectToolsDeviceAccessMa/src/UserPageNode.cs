@@ -103,7 +103,7 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
                     {
                         this.Level = DigitalPersona.Application.SDK.Plugin.SecurityLevel.Normal;
                     }
-                    else if (viewModel.CurrentStatus == ProductStatus.Disabled)
+                    else if (viewModel.CurrentStatus == ProductStatus.NotEnabled)
                     {
                         // we only notify the user that DAM is disabled when the plugin
                         // is loaded, because most users will want to leave it off if 
