@@ -13,6 +13,11 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
     public partial class SystemPage : Page
     {
         /// <summary>
+        /// Set while a declined unlimited duration is put back, so that is not taken as a change.
+        /// </summary>
+        private bool isRevertingDuration;
+
+        /// <summary>
         /// Initializes a new instance of the SystemPage class.
         /// </summary>
         public SystemPage()
@@ -79,6 +84,65 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
 
             // returns true if user selects OK, false otherwise.
             e.Cancel = !viewModel.ConfirmLargeDuration();
+        }
+
+        //// Control event adapters
+
+        /// <summary>
+        /// Occurs when the user picks another access level for a class or device.
+        /// </summary>
+        /// <param name="sender">The access level combo box.</param>
+        /// <param name="e">The arguments for the event.</param>
+        private void OnAccessLevelSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            // The first selection made when the row is built is not a change.
+            if (e.RemovedItems.Count > 0)
+            {
+                this.OnAccessChanged((AccessResource)((FrameworkElement)sender).DataContext);
+            }
+        }
+
+        /// <summary>
+        /// Occurs when the user picks another JITA duration; an unlimited duration is kept only
+        /// once the user confirms it.
+        /// </summary>
+        /// <param name="sender">The duration combo box.</param>
+        /// <param name="e">The arguments for the event.</param>
+        private void OnDurationSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            ComboBox durations = (ComboBox)sender;
+            if (this.isRevertingDuration || e.RemovedItems.Count == 0 || durations.SelectedValue == null)
+            {
+                return;
+            }
+
+            if ((int)durations.SelectedValue == 0)
+            {
+                CancelEventArgs confirmation = new CancelEventArgs();
+                this.OnLargeDurationSelected(durations, confirmation);
+                if (confirmation.Cancel)
+                {
+                    this.isRevertingDuration = true;
+                    durations.SelectedItem = e.RemovedItems[0];
+                    this.isRevertingDuration = false;
+                    return;
+                }
+            }
+
+            this.OnDurationChanged((AccessResource)durations.DataContext);
+        }
+
+        /// <summary>
+        /// Occurs when the user presses the reset button of a user: the user becomes the current
+        /// entity and is reset.
+        /// </summary>
+        /// <param name="sender">The reset button.</param>
+        /// <param name="e">The arguments for the event.</param>
+        private void OnResetClick(object sender, RoutedEventArgs e)
+        {
+            User user = (User)((FrameworkElement)sender).DataContext;
+            ((SystemPageViewModel)DataContext).CurrentEntity = user;
+            this.OnResetUserPolicy(user);
         }
 
         //// Event handlers
