@@ -73,26 +73,6 @@ namespace Security.Tests
         }
     }
 
-    public class RecordingUsage : IUsageStatistics
-    {
-        public bool HelpFileViewed { get; set; }
-
-        public bool UserPageSimpleViewShown { get; set; }
-
-        public bool UserPageAdvancedViewShown { get; set; }
-
-        public bool SystemPageSimpleViewShown { get; set; }
-
-        public bool SystemPageAdvancedViewShown { get; set; }
-
-        public bool SettingsPageShown { get; set; }
-
-        public bool GenerateStatisticsReport(IRuntime runtime)
-        {
-            return false;
-        }
-    }
-
     public class FakeFactory : IFactory
     {
         public FakeRuntime FakeRuntime { get; } = new FakeRuntime();
@@ -101,7 +81,7 @@ namespace Security.Tests
 
         public RecordingAudit RecordingAudit { get; } = new RecordingAudit();
 
-        public RecordingUsage RecordingUsage { get; } = new RecordingUsage();
+        public UsageStatistics RecordingUsage { get; } = new UsageStatistics();
 
         public IRuntime Runtime => this.FakeRuntime;
 
