@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
@@ -407,6 +408,25 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
                 this.DurationColumnHeader = this.IsDurationColumnVisible ?
                     Properties.Resources.DurationColumnHeader : string.Empty;                    
             }
+        }
+
+        /// <summary>
+        /// Mark users in the JITA policy to identify Administrators
+        /// </summary>
+        /// <param name="userList">list of all users on the machine</param>
+        protected void MarkAdminUsers(List<User> userList)
+        {
+            // Mark users in the JITA policy with IsAdmin determined from the user account
+            this.SystemPolicy.JitaDeviceClasses.ForEach(dc =>
+            {
+                dc.MarkAdminUsers(userList);
+            });
+
+            // Mark users in the non-JITA policy with IsAdmin determined from the user account
+            this.SystemPolicy.NonJitaDeviceClasses.ForEach(dc =>
+            {
+                dc.MarkAdminUsers(userList);
+            }); 
         }
 
         /// <summary>

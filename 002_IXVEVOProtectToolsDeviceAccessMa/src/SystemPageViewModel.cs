@@ -831,25 +831,6 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
             });
         }
 
-        /// <summary>
-        /// Mark users in the JITA policy to identify Administrators
-        /// </summary>
-        /// <param name="userList">list of all users on the machine</param>
-        private void MarkAdminUsers(List<User> userList)
-        {
-            // Mark users in the JITA policy with IsAdmin determined from the user account
-            this.SystemPolicy.JitaDeviceClasses.ForEach(dc =>
-            {
-                dc.MarkAdminUsers(userList);
-            });
-
-            // Mark users in the non-JITA policy with IsAdmin determined from the user account
-            this.SystemPolicy.NonJitaDeviceClasses.ForEach(dc =>
-            {
-                dc.MarkAdminUsers(userList);
-            }); 
-        }
-
         private void CheckForWarningsAdvanced()
         {
             // Check for warnings in the current store (specific user, administrators or users scope)

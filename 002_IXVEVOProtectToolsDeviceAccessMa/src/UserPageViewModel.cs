@@ -53,17 +53,17 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
             }
 
             string sid = this.SignedInUserSid;
-            User user = machinePolicy.Users.Find(u => u.Sid == sid);
+            List<User> users = new List<User>(machinePolicy.Users);
+            User user = users.Find(u => u.Sid == sid);
             if (user == null)
             {
                 user = new User { Sid = sid, IsAdmin = new WindowsPrincipal(WindowsIdentity.GetCurrent()).IsInRole(WindowsBuiltInRole.Administrator) };
                 user.ResolveAccountSid();
+                users.Add(user);
             }
 
             // Mark users in the policy as administrators or not, so group entries apply to them
-            List<User> users = new List<User>(machinePolicy.Users) { user };
-            this.SystemPolicy.JitaDeviceClasses.ForEach(dc => dc.MarkAdminUsers(users));
-            this.SystemPolicy.NonJitaDeviceClasses.ForEach(dc => dc.MarkAdminUsers(users));
+            this.MarkAdminUsers(users);
 
             this.CurrentPolicy = this.SystemPolicy.GetPolicy(user);
             if (this.CurrentPolicy.IsSimplePolicy)

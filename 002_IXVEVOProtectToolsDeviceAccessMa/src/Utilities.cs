@@ -1,8 +1,7 @@
 namespace IXVEVO.ProtectTools.DeviceAccessManager
 {
-    using System;
-    using System.Globalization;
     using IXVEVO.ProtectTools.DeviceAccessManager.Properties;
+    using IXVEVO.SecureProducts.Common;
 
     /// <summary>
     /// Diagnostic helpers shared by the plug-in, the data model and the usage report program.
@@ -10,23 +9,19 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
     public static class Utilities
     {
         /// <summary>
+        /// Traces under the event log source name; Log.Trace writes nothing to the event log.
+        /// </summary>
+        private static readonly Log TraceLog = new Log(Resources.EventLogSourceName);
+
+        /// <summary>
         /// Writes a diagnostic message through System.Diagnostics.Trace, prefixed with the event
-        /// log source name as Log.Trace does; a message that cannot be formatted is traced as such
-        /// and never throws.
+        /// log source name; a message that cannot be formatted is traced as such and never throws.
         /// </summary>
         /// <param name="format">The message format.</param>
         /// <param name="args">The format arguments.</param>
         public static void Trace(string format, params object[] args)
         {
-            try
-            {
-                string message = string.Format(CultureInfo.CurrentCulture, "[{0}] {1}", Resources.EventLogSourceName, format);
-                System.Diagnostics.Trace.WriteLine(string.Format(CultureInfo.CurrentCulture, message, args));
-            }
-            catch (Exception ex)
-            {
-                System.Diagnostics.Trace.WriteLine(string.Format(CultureInfo.CurrentCulture, "Unable to trace message '{0}': {1}", format, ex.Message));
-            }
+            TraceLog.Trace(format, args);
         }
     }
 }
