@@ -36,18 +36,24 @@ namespace Security.Tests
 
     public class SystemPageViewModelTests
     {
+        private readonly FakeFactory factory = new FakeFactory();
+
+        private SystemPageViewModel LoadedWithDefaultPolicy()
+        {
+            this.factory.FakeStorage.Policy = DeviceAccessPolicy.SystemDefaultPolicy;
+            var viewModel = new SystemPageViewModel(this.factory);
+            viewModel.Load();
+            return viewModel;
+        }
+
         [Fact]
         public void LoadOpensTheSimpleViewForASimplePolicy()
         {
-            var factory = new FakeFactory();
-            factory.FakeStorage.Policy = DeviceAccessPolicy.SystemDefaultPolicy;
-            var viewModel = new SystemPageViewModel(factory);
-
-            viewModel.Load();
+            SystemPageViewModel viewModel = this.LoadedWithDefaultPolicy();
 
             Assert.True(viewModel.IsSimpleView);
-            Assert.True(factory.RecordingUsage.SystemPageSimpleViewShown);
-            Assert.False(factory.RecordingUsage.SystemPageAdvancedViewShown);
+            Assert.True(this.factory.RecordingUsage.SystemPageSimpleViewShown);
+            Assert.False(this.factory.RecordingUsage.SystemPageAdvancedViewShown);
             Assert.Same(Group.AdminGroup, viewModel.CurrentEntity);
             Assert.Equal(5, viewModel.DeviceClasses.Count);
             Assert.True(viewModel.IsDurationColumnVisible);
@@ -57,33 +63,29 @@ namespace Security.Tests
         [Fact]
         public void LoadOpensTheAdvancedViewForAPolicyWithUserEntries()
         {
-            var factory = new FakeFactory();
             DeviceAccessPolicy stored = DeviceAccessPolicy.SystemDefaultPolicy;
             stored.JitaDeviceClasses[0].AccessControlList.Add(new JitaAccessEntry { Entity = new User { Sid = "S-1-5-21-7-7-7-1001" }, AccessLevel = DeviceAccessLevel.Deny });
-            factory.FakeStorage.Policy = stored;
-            var viewModel = new SystemPageViewModel(factory);
+            this.factory.FakeStorage.Policy = stored;
+            var viewModel = new SystemPageViewModel(this.factory);
 
             viewModel.Load();
 
             Assert.False(viewModel.IsSimpleView);
-            Assert.True(factory.RecordingUsage.SystemPageAdvancedViewShown);
-            Assert.False(factory.RecordingUsage.SystemPageSimpleViewShown);
+            Assert.True(this.factory.RecordingUsage.SystemPageAdvancedViewShown);
+            Assert.False(this.factory.RecordingUsage.SystemPageSimpleViewShown);
         }
 
         [Fact]
         public void CurrentEntityAndViewSwitchTheShownPolicy()
         {
-            var factory = new FakeFactory();
-            factory.FakeStorage.Policy = DeviceAccessPolicy.SystemDefaultPolicy;
-            var viewModel = new SystemPageViewModel(factory);
-            viewModel.Load();
+            SystemPageViewModel viewModel = this.LoadedWithDefaultPolicy();
 
             viewModel.CurrentEntity = Group.NonAdminGroup;
             Assert.Equal(WellKnownSids.Users, viewModel.CurrentPolicy.JitaDeviceClasses[0].AccessControlList[0].Entity.Sid);
 
             viewModel.SwitchView.Execute(null);
             Assert.False(viewModel.IsSimpleView);
-            Assert.True(factory.RecordingUsage.SystemPageAdvancedViewShown);
+            Assert.True(this.factory.RecordingUsage.SystemPageAdvancedViewShown);
             Assert.Same(Group.AdminGroup, viewModel.CurrentEntity);
             Assert.Equal("Show simple view", viewModel.SwitchViewText);
 
@@ -94,18 +96,15 @@ namespace Security.Tests
         [Fact]
         public void SwitchOnOffSwitchesTheRuntimeAndAudits()
         {
-            var factory = new FakeFactory();
-            factory.FakeStorage.Policy = DeviceAccessPolicy.SystemDefaultPolicy;
-            var viewModel = new SystemPageViewModel(factory);
-            viewModel.Load();
+            SystemPageViewModel viewModel = this.LoadedWithDefaultPolicy();
 
             viewModel.SwitchOnOff.Execute(null);
-            Assert.True(factory.FakeRuntime.IsEnabled);
+            Assert.True(this.factory.FakeRuntime.IsEnabled);
             Assert.Equal("Switch Device Access Manager off", viewModel.SwitchOnOffText);
 
             viewModel.SwitchOnOff.Execute(null);
-            Assert.False(factory.FakeRuntime.IsEnabled);
-            Assert.Equal(new[] { true, false }, factory.RecordingAudit.Switches);
+            Assert.False(this.factory.FakeRuntime.IsEnabled);
+            Assert.Equal(new[] { true, false }, this.factory.RecordingAudit.Switches);
         }
     }
 }
