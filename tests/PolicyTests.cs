@@ -2,6 +2,7 @@ namespace Security.Tests
 {
     using System;
     using System.IO;
+    using System.Runtime.Serialization;
     using IXVEVO.ProtectTools.DeviceAccessManager;
     using IXVEVO.SecureProducts.Common;
     using Xunit;
@@ -216,7 +217,42 @@ namespace Security.Tests
             Assert.Equal(0, comparer.Compare(user, new AccessEntry { Entity = Bob }));
             Assert.Equal(-1, comparer.Compare(admins, users));
             Assert.Equal(1, comparer.Compare(users, admins));
+            Assert.Equal(0, comparer.Compare(admins, admins));
+            Assert.Equal(0, comparer.Compare(users, new AccessEntry { Entity = new Group { Sid = "S-1-5-32-547" } }));
             Assert.Throws<ArgumentNullException>(() => comparer.Compare(null, user));
+        }
+
+        [Fact]
+        public void DeserializedResourcesOfferTheirLevelsAndCanBeEdited()
+        {
+            var serializer = new DataContractSerializer(typeof(JitaDeviceClass));
+            var stream = new MemoryStream();
+            serializer.WriteObject(stream, new JitaDeviceClass { UniqueId = DeviceClassGuids.CdDvd });
+            stream.Position = 0;
+
+            var loaded = (JitaDeviceClass)serializer.ReadObject(stream);
+
+            Assert.True(loaded.CanBeEdited);
+            Assert.Equal(new JitaDeviceClass().AvailableAccessLevels, loaded.AvailableAccessLevels);
+        }
+
+        [Fact]
+        public void ResetToSimplePolicyWritesTheClassLevelToChangedDevices()
+        {
+            DeviceAccessPolicy policy = FixedUpPolicy();
+            DeviceClass ports = ClassOf(policy.NonJitaDeviceClasses, DeviceClassGuids.Ports);
+            var com1 = new Device { UniqueId = "COM1", Parent = ports };
+            com1.AccessControlList.Add(new AccessEntry { Entity = Alice, AccessLevel = DeviceAccessLevel.Deny });
+            ports.Devices.Add(com1);
+            DeviceClass alicePorts = ClassOf(policy.GetPolicy(Alice).NonJitaDeviceClasses, DeviceClassGuids.Ports);
+            alicePorts.IsSimplePolicy = false;
+
+            alicePorts.ResetToSimplePolicy.Execute(null);
+            ports.MergeAccess(alicePorts);
+
+            Assert.True(alicePorts.IsSimplePolicy);
+            Assert.False(alicePorts.ResetToSimplePolicy.CanExecute(null));
+            Assert.Equal(DeviceAccessLevel.Allow, EntryOf(com1, Alice.Sid).AccessLevel);
         }
 
         [Fact]

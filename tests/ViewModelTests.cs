@@ -24,7 +24,7 @@ namespace Security.Tests
             viewModel.ChangeDriveStatus(drive, false);
             Assert.True(factory.FakeStorage.Policy.Drives.Find(d => d.DriveLetter == "Q:\\").IsPassthrough);
             Assert.Equal(1, factory.FakeStorage.Saves);
-            Assert.Contains("Q:\\", Assert.Single(factory.RecordingAudit.Changes));
+            Assert.Equal("Drive Q:\\ was added to the pass-through drives; Device Access Manager no longer controls it.", Assert.Single(factory.RecordingAudit.Changes));
 
             viewModel.ChangeDriveStatus(drive, false);
             viewModel.ChangeDriveStatus(drive, true);

@@ -35,8 +35,8 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
                 throw new ArgumentNullException("y");
             }
 
-            // Users come before groups and the administrators group before other groups; two users
-            // compare equal, so List.Sort keeps no set order among them.
+            // Users come before groups and the administrators group before other groups; two users,
+            // or two other groups, compare equal, so List.Sort keeps no set order among them.
             int result = 0;
 
             // if x is a user
@@ -58,16 +58,14 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
             else if(x.Entity.Sid == "S-1-5-32-544")
             {
                 // The SID S-1-5-32-544 is the well-known Administrators group, which is kept at
-                // the top.
-                result = -1;
+                // the top; it is equal to itself.
+                result = (y.Entity.Sid == "S-1-5-32-544") ? 0 : -1;
             }
 
-            // else y is the admin group so sort it first
+            // else if y is the admin group sort it first; two other groups are equal
             else
             {
-                // This branch also runs when neither group is Administrators, returning 1 both
-                // ways, so the order among other groups is not stable or symmetric.
-                result = 1;
+                result = (y.Entity.Sid == "S-1-5-32-544") ? 1 : 0;
             }
 
             return result;       

@@ -67,6 +67,20 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
         }
 
         /// <summary>
+        /// Restores the access levels and the edit flag that the constructor sets, since
+        /// data-contract deserialization skips the constructor.
+        /// </summary>
+        /// <param name="context">The streaming context.</param>
+        [OnDeserializing]
+        private void OnDeserializing(StreamingContext context)
+        {
+            AvailableAccessLevels = new List<AccessLevelItem>();
+            AvailableAccessLevels.Add(AccessLevelItem.Allow);
+            AvailableAccessLevels.Add(AccessLevelItem.Deny);
+            canBeEdited = true;
+        }
+
+        /// <summary>
         /// Adds an explicit access entry for the specified group, or sets a new access level if an entry already exists for that group.
         /// </summary>
         /// <param name="group">The group to grant access to.</param>

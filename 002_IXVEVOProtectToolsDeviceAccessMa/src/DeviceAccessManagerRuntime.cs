@@ -115,7 +115,9 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
                             Utilities.Trace("DAM started");
                         }
                     }
-                    else if (IsEnabled)
+                    // Any state other than off now and off after reboot, mixed ones included, is
+                    // switched off.
+                    else if (damService.OnOffSwitch != enONOFFSWITCH.eONOFFSWITCH_CURRENT_OFF_ONREBOOT_OFF)
                     {
                         Utilities.Trace("Stopping DAM...");
                         // Turning off applies now and after reboot.

@@ -437,13 +437,16 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
         /// </summary>
         private void ExecuteResetToSimplePolicy(object parameter)
         {
-            // Copies the class-level level onto each device and marks them clean, so on save only
-            // the class value differs from nothing per device.
+            // Copies the class-level level onto each device; a device entry stays dirty only if it
+            // was already dirty or its level changed, so on save only changed devices are written.
             foreach (var d in this.Devices)
             {
+                bool isDirty = d.AccessControlList[0].IsDirty || d.AccessControlList[0].AccessLevel != this.AccessControlList[0].AccessLevel;
                 d.AccessControlList[0].AccessLevel = this.AccessControlList[0].AccessLevel;
-                d.AccessControlList[0].IsDirty = false;
+                d.AccessControlList[0].IsDirty = isDirty;
             }
+
+            this.IsSimplePolicy = true;
         }
     }
 }

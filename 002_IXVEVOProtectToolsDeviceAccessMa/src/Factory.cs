@@ -17,8 +17,8 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
         [ExcludeFromCodeCoverage]
         public Factory()
         {
-            // If any constructor throws, the services after it stay null, and the exception is
-            // only traced, not rethrown. Callers must allow for null properties.
+            // If any constructor throws, the exception is traced and rethrown, so the caller sees
+            // the cause instead of a partly built factory.
             try
             {
                 Runtime = new DeviceAccessManagerRuntime();
@@ -31,8 +31,8 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
             }
             catch (Exception ex)
             {
-                // Only the exception text is traced. The factory is still returned, partly built.
                 Utilities.Trace(ex.ToString());
+                throw;
             }
         }
 

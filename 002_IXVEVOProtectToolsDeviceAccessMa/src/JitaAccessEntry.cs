@@ -40,6 +40,8 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
             {
                 this.DurationCanBeEdited = entryToCopy.DurationCanBeEdited;
                 this.JitaDuration = entryToCopy.JitaDuration;
+                // The duration setter marks the entry dirty, so the source's flag is copied last.
+                this.IsDirty = entryToCopy.IsDirty;
             }
         }
 

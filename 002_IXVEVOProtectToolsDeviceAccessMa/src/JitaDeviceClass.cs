@@ -60,6 +60,21 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
         }
 
         /// <summary>
+        /// Puts back the JITA access levels after the base class restored its own on
+        /// data-contract deserialization, which skips the constructor.
+        /// </summary>
+        /// <param name="context">The streaming context.</param>
+        [OnDeserializing]
+        private void OnDeserializing(StreamingContext context)
+        {
+            this.AvailableAccessLevels.Clear();
+            this.AvailableAccessLevels.Add(AccessLevelItem.AllowFull);
+            this.AvailableAccessLevels.Add(AccessLevelItem.AllowReadOnly);
+            this.AvailableAccessLevels.Add(AccessLevelItem.AllowJita);
+            this.AvailableAccessLevels.Add(AccessLevelItem.Deny);
+        }
+
+        /// <summary>
         /// Gets a value indicating whether this device class is a member of the class of devices managed by the JITA feature.
         /// </summary>
         public override bool IsJitaDeviceClass

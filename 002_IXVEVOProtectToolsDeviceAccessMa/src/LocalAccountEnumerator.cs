@@ -18,6 +18,7 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
         public List<User> ListLocalAccounts()
         {
             List<User> users = new List<User>();
+            AdminSids.Clear();
 
             using (DirectoryEntry machineRoot = new DirectoryEntry("WinNT://" + Environment.MachineName + ",computer"))
             {
@@ -55,8 +56,8 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
                                     // members are not expanded.
                                     if (memberDe.SchemaClassName == "User")
                                     {
-                                        // AdminSids is never cleared, so each call to
-                                        // ListLocalAccounts appends the administrator SIDs again.
+                                        // AdminSids is cleared at the start of each call, so it
+                                        // holds the administrators of the latest listing only.
                                         AdminSids.Add(GetSidSddl(memberDe));
                                     }
                                 }
@@ -64,6 +65,8 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
 
                         }
                     }
+
+                    child.Dispose();
                 }
             }
 

@@ -30,10 +30,10 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
             if (drive != null && isManaged != null && isManaged.HasValue && drive.IsPassthrough == isManaged.Value)
             {
                 // The audit text is built before the flag flips, choosing the message by the
-                // requested state.
+                // requested state: a managed drive is removed from the pass-through drives.
                 string auditText = string.Format(
                     CultureInfo.CurrentCulture, 
-                    isManaged.Value ? Resources.AuditPassThruDriveAdded : Resources.AuditPassThruDriveRemoved, 
+                    isManaged.Value ? Resources.AuditPassThruDriveRemoved : Resources.AuditPassThruDriveAdded, 
                     drive.DisplayName);
                 drive.IsPassthrough = !isManaged.Value;
                 this.Save();

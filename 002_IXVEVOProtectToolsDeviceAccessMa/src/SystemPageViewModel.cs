@@ -455,10 +455,11 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
                     this.CurrentEntity = this.Groups[0];
                 };
                 // Runs on a separate thread, not the UI thread, because of the deadlock described
-                // above. Nothing waits for it to finish, so the selection is updated some time
-                // after this method returns.
+                // above. The caller waits for it to finish, so the selection and policy are not
+                // read or applied while the thread rewrites them.
                 Thread resetThread = new Thread(new ThreadStart(resetAction.Invoke));
                 resetThread.Start();                
+                resetThread.Join();
             }
         }
 
