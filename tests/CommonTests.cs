@@ -45,6 +45,25 @@ namespace Security.Tests
             Assert.Equal(Tuple.Create("plain text", EventLogEntryType.Information, "TestSource", 0), wrapper.Entries[1]);
         }
 
+        [Fact]
+        public void ReportedMessageWithBracesIsTracedAsWritten()
+        {
+            var writer = new System.IO.StringWriter();
+            var listener = new TextWriterTraceListener(writer);
+            Trace.Listeners.Add(listener);
+            try
+            {
+                new Log("TestSource", new RecordingLoggerWrapper()).ReportInfo("Saved {0}", "{\"drive\": \"E\"}");
+                listener.Flush();
+            }
+            finally
+            {
+                Trace.Listeners.Remove(listener);
+            }
+
+            Assert.Contains("[TestSource] Saved {\"drive\": \"E\"}", writer.ToString());
+        }
+
         [Theory]
         [InlineData("1234|", new object[0])]
         [InlineData("{0} and {1}", new object[] { "one" })]
@@ -65,7 +84,7 @@ namespace Security.Tests
         {
             var wrapper = new RecordingLoggerWrapper();
             var log = new Log("TestSource", wrapper);
-            var failure = new InvalidOperationException("outer", new ArgumentException("inner"));
+            var failure = new InvalidOperationException("outer", new ArgumentException("inner {id}"));
 
             var thrown = Assert.Throws<IXVEVO.SecureProducts.Interfaces.SecureProductException>(
                 () => log.ReportErrorWithException("Copy failed", failure, true));
@@ -73,8 +92,9 @@ namespace Security.Tests
 
             Assert.Same(failure, thrown.InnerException);
             Assert.Equal(2, wrapper.Entries.Count);
+            Assert.StartsWith("Copy failed", wrapper.Entries[0].Item1);
             Assert.Contains("outer", wrapper.Entries[0].Item1);
-            Assert.Contains("inner", wrapper.Entries[0].Item1);
+            Assert.Contains("inner {id}", wrapper.Entries[0].Item1);
         }
     }
 

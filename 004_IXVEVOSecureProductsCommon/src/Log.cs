@@ -167,7 +167,8 @@ namespace IXVEVO.SecureProducts.Common
                     logString = message;
                 }
 
-                this.Trace(logString);
+                // The message is already formatted, so it is traced as an argument.
+                this.Trace("{0}", logString);
                 this.logWrapper.Write(logString, messageType, this.SourceName, eventId);
             }
             catch (Exception ex)
@@ -226,7 +227,9 @@ namespace IXVEVO.SecureProducts.Common
             while (currentException != null)
             {
                 messageBuilder.AppendLine();
-                messageBuilder.AppendLine(currentException.Message);
+                // Braces in the exception text are escaped, since the whole text is formatted
+                // with errorArgs.
+                messageBuilder.AppendLine(currentException.Message.Replace("{", "{{").Replace("}", "}}"));
                 currentException = currentException.InnerException;
             }
 
