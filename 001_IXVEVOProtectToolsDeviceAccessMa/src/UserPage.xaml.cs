@@ -69,13 +69,27 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
             {
                 this.timer = new DispatcherTimer();
                 this.timer.Tick += new EventHandler(OnTimerTick);
-                // Polls for policy changes once a second; the timer is never stopped in this
-                // class, so polling continues after the page unloads.
+                // Polls for policy changes once a second until the page unloads; loading the
+                // page again starts a new timer.
                 this.timer.Interval = new TimeSpan(0, 0, 1);
                 this.timer.Start();
             }
 
             Utilities.Trace("TIMING: User page loaded END");
+        }
+
+        /// <summary>
+        /// Occurs when the page is unloaded; stops polling for policy changes.
+        /// </summary>
+        /// <param name="sender">Object that invoked the event.</param>
+        /// <param name="e">The arguments for the event.</param>
+        private void OnUnloaded(object sender, RoutedEventArgs e)
+        {
+            if (this.timer != null)
+            {
+                this.timer.Stop();
+                this.timer = null;
+            }
         }
     }
 }
