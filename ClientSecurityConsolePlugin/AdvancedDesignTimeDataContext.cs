@@ -51,7 +51,7 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
             this.Entities.Add(Group.NonAdminGroup);
             // The SID is the well-known builtin Administrators group, used here only to give a
             // design-time user a plausible value.
-            this.Entities.Add(new User() { Sid = "S-1-5-32-544", DisplayName = "Wibble" });
+            this.Entities.Add(new User() { Sid = WellKnownSids.Administrators, DisplayName = "Wibble" });
 
             this.CurrentPolicy.JitaDeviceClasses.Add(new JitaDeviceClass() { UniqueId = DeviceClassGuids.CdDvd });
             this.CurrentPolicy.JitaDeviceClasses.Add(new JitaDeviceClass() { UniqueId = DeviceClassGuids.RemovableMedia });

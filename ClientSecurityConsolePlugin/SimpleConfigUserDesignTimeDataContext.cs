@@ -13,7 +13,7 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
     public SimpleConfigUserDesignTimeDataContext()
     {
       // A single sample administrator entity.
-      var user = new User { Sid = "S-1-5-32-544", DisplayName = "Wibble" };
+      var user = new User { Sid = WellKnownSids.Administrators, DisplayName = "Wibble" };
       Entities.Add(user);
 
       CurrentPolicy.JitaDeviceClasses.Add(new JitaDeviceClass { UniqueId = DeviceClassGuids.CdDvd });

@@ -55,17 +55,16 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
             // else if both are groups
             // always want to admin group at the top of the list   
             // if x is the admin group then sort first
-            else if(x.Entity.Sid == "S-1-5-32-544")
+            else if(x.Entity.Sid == WellKnownSids.Administrators)
             {
-                // The SID S-1-5-32-544 is the well-known Administrators group, which is kept at
-                // the top; it is equal to itself.
-                result = (y.Entity.Sid == "S-1-5-32-544") ? 0 : -1;
+                // The Administrators group is kept at the top; it is equal to itself.
+                result = (y.Entity.Sid == WellKnownSids.Administrators) ? 0 : -1;
             }
 
             // else if y is the admin group sort it first; two other groups are equal
             else
             {
-                result = (y.Entity.Sid == "S-1-5-32-544") ? 1 : 0;
+                result = (y.Entity.Sid == WellKnownSids.Administrators) ? 1 : 0;
             }
 
             return result;       

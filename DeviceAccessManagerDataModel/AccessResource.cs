@@ -102,11 +102,11 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
                 // add the Admin group as an Allow entry when the user is giving the all user group an explicit deny access level
                 // the Admin group needs to be of similar level with the all users group because having the 'deny' access level 
                 // with the all users group could lock out the administrator from accessing the dock or system.  
-                if (group.Sid == "S-1-5-32-545" && accessLevel == DeviceAccessLevel.Deny)
+                if (group.Sid == WellKnownSids.Users && accessLevel == DeviceAccessLevel.Deny)
                 {
                     AccessEntry adminEntry = AccessControlList.Find(delegate(AccessEntry entry)
                     {
-                        return entry.Entity.Sid == "S-1-5-32-544";
+                        return entry.Entity.Sid == WellKnownSids.Administrators;
                     });
                  
                     // An existing admin entry is left as it is, even a Deny.
@@ -129,7 +129,7 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
             }
 
             // remove admins from all users group and vice versa
-            if (group.Sid == "S-1-5-32-544")
+            if (group.Sid == WellKnownSids.Administrators)
             {
                 // Changing the Administrators group drops explicit entries for admin users, and
                 // changing any other group drops them for standard users, so those users go back
@@ -167,7 +167,7 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
             });
 
             // remove admins from all users group and vice versa
-            if (group.Sid == "S-1-5-32-544")
+            if (group.Sid == WellKnownSids.Administrators)
             {
                 AccessControlList.RemoveAll(delegate(AccessEntry entry)
                 {
@@ -235,13 +235,13 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
             // find the entry for the admin group
             AccessEntry adminEntry = AccessControlList.Find(delegate(AccessEntry ae)
             {
-                return ae.Entity.Sid == "S-1-5-32-544";
+                return ae.Entity.Sid == WellKnownSids.Administrators;
             });
 
             // find the entry for the all user group
             AccessEntry userEntry = AccessControlList.Find(delegate(AccessEntry ae)
             {
-                return ae.Entity.Sid == "S-1-5-32-545";
+                return ae.Entity.Sid == WellKnownSids.Users;
             });
 
             // the user was not found in the ACL

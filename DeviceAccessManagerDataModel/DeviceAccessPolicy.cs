@@ -204,7 +204,7 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
             foreach (JitaDeviceClass jitaDeviceClass in this.JitaDeviceClasses)
             {
                 // JITA classes need to have ACEs for admins and users group - we aren't modifying existing ACEs, just adding these so that the JITA policy UI will work
-                if (!jitaDeviceClass.AccessControlList.Exists(ae => ae.Entity.Sid == "S-1-5-32-544"))
+                if (!jitaDeviceClass.AccessControlList.Exists(ae => ae.Entity.Sid == WellKnownSids.Administrators))
                 {
                     Utilities.Trace("Adding missing ACE for Administrators to JITA device class {0}", jitaDeviceClass.UniqueId);
                     // A duration of -1 goes with AllowFull here. The two groups are only added
@@ -212,7 +212,7 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
                     jitaDeviceClass.AccessControlList.Add(new JitaAccessEntry { Entity = Group.AdminGroup, AccessLevel = DeviceAccessLevel.AllowFull, JitaDuration = -1 });
                 }
 
-                if (!jitaDeviceClass.AccessControlList.Exists(ae => ae.Entity.Sid == "S-1-5-32-545"))
+                if (!jitaDeviceClass.AccessControlList.Exists(ae => ae.Entity.Sid == WellKnownSids.Users))
                 {
                     Utilities.Trace("Adding missing ACE for Users to JITA device class {0}", jitaDeviceClass.UniqueId);
                     jitaDeviceClass.AccessControlList.Add(new JitaAccessEntry { Entity = Group.NonAdminGroup, AccessLevel = DeviceAccessLevel.AllowFull, JitaDuration = -1 });
@@ -226,13 +226,13 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
             foreach (DeviceClass deviceClass in this.NonJitaDeviceClasses)
             {
                 // Non-JITA classes can have no ACEs but if they do they need to have a class level ACE for admins and users groups
-                if (!deviceClass.AccessControlList.Exists(ae => ae.Entity.Sid == "S-1-5-32-544"))
+                if (!deviceClass.AccessControlList.Exists(ae => ae.Entity.Sid == WellKnownSids.Administrators))
                 {
                     Utilities.Trace("Adding missing ACE for Administrators to non-JITA device class {0}", deviceClass.UniqueId);
                     deviceClass.AccessControlList.Add(new AccessEntry { Entity = Group.AdminGroup, AccessLevel = DeviceAccessLevel.Allow });
                 }
 
-                if (!deviceClass.AccessControlList.Exists(ae => ae.Entity.Sid == "S-1-5-32-545"))
+                if (!deviceClass.AccessControlList.Exists(ae => ae.Entity.Sid == WellKnownSids.Users))
                 {
                     Utilities.Trace("Adding missing ACE for Users to non-JITA device class {0}", deviceClass.UniqueId);
                     deviceClass.AccessControlList.Add(new AccessEntry { Entity = Group.NonAdminGroup, AccessLevel = DeviceAccessLevel.Allow });
@@ -953,7 +953,7 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
             bool simple = true;
             // The relevant group is chosen from the user's IsAdmin flag. Only that group's SID and
             // the user's own SID are checked below.
-            string groupSid = user.IsAdmin ? "S-1-5-32-544" : "S-1-5-32-545";
+            string groupSid = user.IsAdmin ? WellKnownSids.Administrators : WellKnownSids.Users;
 
             foreach (DeviceClass deviceClass in this.NonJitaDeviceClasses)
             {

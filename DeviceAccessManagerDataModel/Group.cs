@@ -12,12 +12,12 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
         /// <summary>
         /// Built-in administrator's group instance.
         /// </summary>
-        private static Group adminGroup = CreateGroup("S-1-5-32-544");
+        private static Group adminGroup = CreateGroup(WellKnownSids.Administrators);
 
         /// <summary>
         /// Built-in users group instance.
         /// </summary>
-        private static Group nonAdminGroup = CreateGroup("S-1-5-32-545");
+        private static Group nonAdminGroup = CreateGroup(WellKnownSids.Users);
 
         /// <summary>
         /// Value indicating whether this group node is expanded or collapsed.

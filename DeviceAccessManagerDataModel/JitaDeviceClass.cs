@@ -148,7 +148,7 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
 
                 // The admin-group SID: its change drops admin user entries, any other group drops
                 // non-admin user entries, so those users take the group policy.
-                if (group.Sid == "S-1-5-32-544")
+                if (group.Sid == WellKnownSids.Administrators)
                 {
                     this.AccessControlList.RemoveAll(ace => (ace.Entity is User) && ((User)ace.Entity).IsAdmin);
                 }

@@ -43,9 +43,9 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
                     }
                     else if (child.SchemaClassName == "Group")
                     {
-                        // Matching by the well-known SID S-1-5-32-544 finds the local
-                        // Administrators group even when its name is localized.
-                        if (GetSidSddl(child) == "S-1-5-32-544")
+                        // Matching by the well-known SID finds the local Administrators group
+                        // even when its name is localized.
+                        if (GetSidSddl(child) == WellKnownSids.Administrators)
                         {
                             // get the members of the group
                             foreach (object member in (IEnumerable)child.Invoke("Members", new object[0]))

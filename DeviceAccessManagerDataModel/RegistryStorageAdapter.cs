@@ -565,7 +565,7 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
                     string sid = aceTokens[5];
                     // These two well-known SIDs, Administrators and Users, are modelled as groups;
                     // every other SID is treated as a user.
-                    if (sid == "S-1-5-32-544" || sid == "S-1-5-32-545")
+                    if (sid == WellKnownSids.Administrators || sid == WellKnownSids.Users)
                     {
                         ace.Entity = new Group { Sid = sid };
                     }
@@ -597,7 +597,7 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
                     ace.AccessLevel = (aceTokens[1] == "E=t") ? DeviceAccessLevel.AllowJita : DeviceAccessLevel.Deny;
 
                     string sid = aceTokens[0];
-                    if (sid == "S-1-5-32-544" || sid == "S-1-5-32-545")
+                    if (sid == WellKnownSids.Administrators || sid == WellKnownSids.Users)
                     {
                         ace.Entity = new Group { Sid = sid };
                     }
