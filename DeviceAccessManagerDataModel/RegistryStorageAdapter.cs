@@ -70,26 +70,25 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
                 {
                     string[] valueNames = cacheKey.GetValueNames();
 
-                    foreach (string speciferString in valueNames)
+                    foreach (string deviceSpecifier in valueNames)
                     {
                         // Comparison is upper-case invariant because IgnoreOnLoad holds
                         // upper-cased names; the special values sit in the same Cache key as the
                         // ACLs and are not device specifiers.
-                        if (!SpecialRegValueNames.IgnoreOnLoad.Contains(speciferString.ToUpper(CultureInfo.InvariantCulture)))
+                        if (!SpecialRegValueNames.IgnoreOnLoad.Contains(deviceSpecifier.ToUpper(CultureInfo.InvariantCulture)))
                         {
-                            string acl = cacheKey.GetValue(speciferString) as string;
+                            string acl = cacheKey.GetValue(deviceSpecifier) as string;
                             // This parse only decides whether the entry holds any ACEs; empty or
                             // unparsable values are skipped before the specifier is split.
                             List<AccessEntry> deviceClassAcl = AccessControlListFromString(acl);
                                 if (deviceClassAcl.Count > 0)
                                 {
-                                    {
                                         // A specifier is a braced class GUID with an optional
                                         // device id appended, e.g. "{GUID}USB\\X" gives the GUID
                                         // and "USB\\X"; a name without a parsable GUID yields
                                         // Guid.Empty and is dropped.
-                                        Guid uniqueId = DeviceClassGuidFromDeviceSpecifier(speciferString);
-                                        string deviceId = DeviceNameFromDeviceSpecifier(speciferString);
+                                        Guid uniqueId = DeviceClassGuidFromDeviceSpecifier(deviceSpecifier);
+                                        string deviceId = DeviceNameFromDeviceSpecifier(deviceSpecifier);
 
                                         // Verify that we have a guid.
                                         if (uniqueId != Guid.Empty)
@@ -132,7 +131,7 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
                                                     // The JITA key holds per-SID enable and duration
                                                     // flags under the same value name; they are merged
                                                     // with the Cache DACL so each SID gets one entry.
-                                                    jitaDC.AccessControlList = JitaAccessControlListFromString(acl, jitaKey.GetValue(speciferString) as string);
+                                                    jitaDC.AccessControlList = JitaAccessControlListFromString(acl, jitaKey.GetValue(deviceSpecifier) as string);
                                                 }
                                                 else
                                                 {
@@ -160,7 +159,6 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
                                                 }
                                             }
                                         }
-                                    }
                                 }
                         }
                     }
@@ -169,10 +167,10 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
 
             // doing the Passthru
             {
-                string sPersonalGuid;
-                string sRoot;
+                string mandatoryAllowList;
+                string mandatoryDenyList;
                 string sPassthruList;
-                engine.GetPassthruInformation(out sPersonalGuid, out sRoot, out sPassthruList);
+                engine.GetPassthruInformation(out mandatoryAllowList, out mandatoryDenyList, out sPassthruList);
 
                 Utilities.Trace("DRIVE: Passthru drive list is {0}", sPassthruList);
                 // The passthrough list is a bare string of drive letters, one character per drive,
@@ -350,8 +348,7 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
         /// <returns>an <see cref="AccessControlList"/></returns>
         private static List<AccessEntry> AccessControlListFromString(string aclSddl)
         {
-            List<AccessEntry> ace = new List<AccessEntry>();
-            ace.Clear();
+            List<AccessEntry> aceList = new List<AccessEntry>();
             if (!string.IsNullOrEmpty(aclSddl))
             {
                 // Splitting on ')' and taking the text after '(' keeps each ACE body, e.g.
@@ -366,13 +363,13 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
                         int parenAt = daclToken.IndexOf('(');
                         if (parenAt >= 0)
                         {
-                            ace.Add(AceFromString(daclToken.Substring(parenAt + 1)));
+                            aceList.Add(AceFromString(daclToken.Substring(parenAt + 1)));
                         }
                     }
                 }
             }
 
-            return ace;
+            return aceList;
         }
 
         /// <summary>
@@ -382,16 +379,14 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
         /// <returns>the device class guid</returns>
         private static Guid DeviceClassGuidFromDeviceSpecifier(string deviceSpecifier)
         {
-            string sGuid;
             Guid guidDevClass = Guid.Empty;
             try
             {
-                sGuid = deviceSpecifier.Before("}") + '}';
-                guidDevClass = Guid.Parse(sGuid);
+                guidDevClass = Guid.Parse(deviceSpecifier.Before("}") + '}');
             }
             catch (Exception)
             {
-                sGuid = string.Empty;
+                // A specifier that does not start with a braced GUID gives Guid.Empty.
             }
 
             return guidDevClass;
@@ -447,7 +442,6 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
             }
 
             List<AccessEntry> aceList = new List<AccessEntry>();
-            aceList.Clear();
             if (!string.IsNullOrEmpty(aclSddl))
             {
                 string[] daclTokens = aclSddl.Split(new char[] { ')' });
