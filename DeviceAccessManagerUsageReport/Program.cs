@@ -12,7 +12,7 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
             // errors.
             try
             {
-                if (ReferenceEquals (args, null) == true)
+                if (args == null)
                 {
                     throw new ArgumentNullException("args");
                 }
@@ -28,7 +28,7 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
 
                 // The whole file text is passed to the signer; a missing or unreadable file throws
                 // here and is logged by the catch below, so nothing is deleted.
-                string data = System.IO.File.ReadAllText(path);
+                string data = File.ReadAllText(path);
 
                 UsageStatistics usageStats = signer.DeserializeAndValidate<UsageStatistics>(data);
 
@@ -43,9 +43,9 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
 
                 // Deletion happens only after validation succeeds, whether or not the report was
                 // made; a file that fails the signature check stays on disk.
-                System.IO.File.Delete(path);
+                File.Delete(path);
             }
-            catch (System.Exception e)
+            catch (Exception e)
             {
                 Utilities.Trace("STATS: Error reporting statistics: {0}", e.ToString());
             }
