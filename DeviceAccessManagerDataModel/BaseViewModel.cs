@@ -301,7 +301,7 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
         {
             // Waits with no timeout. This returns only after a thread started by LoadAsync has
             // finished, whether its load succeeded or failed.
-            this.viewModelLoaded.WaitOne();;
+            this.viewModelLoaded.WaitOne();
         }
 
         /// <summary>

@@ -23,9 +23,8 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
             // members then catch the failure or throw it.
             try
             {
-                Type t;
-                t = Marshal.GetTypeFromCLSID(new Guid("1F6AAE68-2DE5-4C9C-84F7-BAA7DEBD927E"));
-                damService = (DAMEngine)Activator.CreateInstance(t);                
+                Type t = Marshal.GetTypeFromCLSID(new Guid("1F6AAE68-2DE5-4C9C-84F7-BAA7DEBD927E"));
+                damService = (DAMEngine)Activator.CreateInstance(t);
             }
             catch(Exception e)
             {
@@ -176,16 +175,13 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
         {
             get
             {
-                Type t;
-                SystemDeviceEnum deviceEnumeratorCurrent;
-
                 Utilities.Trace("TIMING: Get enumerator START");
 
                 // A new COM enumerator object is created on every read.
-                t = Marshal.GetTypeFromCLSID(new Guid("E4295BD3-04D1-4278-9100-3CDA43EFC0E3"));
-                deviceEnumeratorCurrent = (SystemDeviceEnum)Activator.CreateInstance(t);
+                Type t = Marshal.GetTypeFromCLSID(new Guid("E4295BD3-04D1-4278-9100-3CDA43EFC0E3"));
+                SystemDeviceEnum systemDeviceEnum = (SystemDeviceEnum)Activator.CreateInstance(t);
 
-                IEnumerator enumerator = deviceEnumeratorCurrent.GetEnumerator(true, true, false);
+                IEnumerator enumerator = systemDeviceEnum.GetEnumerator(true, true, false);
 
                 Utilities.Trace("TIMING: Get enumerator END");
 

@@ -27,7 +27,7 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
         {
             // Acts only when the requested state differs from the current one: passthrough means
             // unmanaged, so an equal IsPassthrough and isManaged indicates a change.
-            if (drive != null && isManaged != null && isManaged.HasValue && drive.IsPassthrough == isManaged.Value)
+            if (drive != null && isManaged.HasValue && drive.IsPassthrough == isManaged.Value)
             {
                 // The audit text is built before the flag flips, choosing the message by the
                 // requested state: a managed drive is removed from the pass-through drives.

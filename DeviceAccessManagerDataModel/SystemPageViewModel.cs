@@ -252,12 +252,11 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
         /// <returns>true if user accepts the confirmation dialog</returns>
         public bool ConfirmLargeDuration()
         {
-            bool confirm = HostSite.ShowMessage(
+            return HostSite.ShowMessage(
                 Properties.Resources.WarningLargeJitaDuration,
                 Properties.Resources.ConfirmJitaDuration,
                 MessageBoxButton.OKCancel,
                 MessageBoxImage.Exclamation) == MessageBoxResult.OK;
-            return confirm;
         }
         
         /// <summary>
