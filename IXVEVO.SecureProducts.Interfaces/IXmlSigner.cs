@@ -51,7 +51,7 @@ namespace IXVEVO.SecureProducts.Interfaces
         /// <summary>
         /// Validates the xml signature and then deserializes it into an instance of type T
         /// returns a fully instantiated instance of T if the signature is valid, otherwise
-        /// throws a SassActionException
+        /// throws a SecureProductException
         /// </summary>
         /// <typeparam name="T">Type to deserialize xml into</typeparam>
         /// <param name="signedXml">signed xml (element is root element of object)</param>
