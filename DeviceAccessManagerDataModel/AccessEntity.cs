@@ -66,9 +66,9 @@ namespace IXVEVO.ProtectTools.DeviceAccessManager
         {
             try
             {
-                SecurityIdentifier s = new SecurityIdentifier(Sid);
-                IdentityReference i = s.Translate(typeof(NTAccount));
-                DisplayName = i.Value;
+                SecurityIdentifier sid = new SecurityIdentifier(Sid);
+                IdentityReference account = sid.Translate(typeof(NTAccount));
+                DisplayName = account.Value;
 
                 // Keeps only the part after the backslash, so "DOMAIN\name" is shown as "name".
                 DisplayName = DisplayName.After(@"\");
